@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.IO;
 using FenriLia.BrareDex.Channels;
 using FenriLia.BrareDex.Objects;
 using Xunit;
@@ -39,6 +41,12 @@ namespace Tests
         {
             // size 2 -> 0x82,0x80; 0x05 escaped to 04,0D; sum 0x114, negated 0xFEEC
             Assert.Equal(new byte[] { 5, 5, 0x82, 0x80, 0x01, 0x04, 0x0D, 0xEC, 0xFD, 6, 6 }, Encode(1, 5));
+
+            byte[] large = new byte[200];
+            for (int i = 0; i < large.Length; i++) large[i] = 0xFF;
+            ArrayList outBuf = new ArrayList(), rest;
+            Assert.True(new cProtocolFund_5566().Decode(List(Encode(large)), ref outBuf, out rest));
+            Assert.Equal(large, outBuf.ToArray(typeof(byte)));
         }
 
         [Fact]
@@ -64,6 +72,56 @@ namespace Tests
             Assert.False(p.Decode(List(shortFrame), ref outBuf, out rest));
             Assert.False(p.Decode(List(0, 5, 0x81, 6, 6), ref outBuf, out rest));
             Assert.Empty(outBuf);
+        }
+
+        [Fact]
+        public void ChannelWritesOneMessageATickReadsFramesAndLogs()
+        {
+            string log = Path.GetTempFileName();
+            FeedPort port = new FeedPort(Encode(7, 8));
+            cChannel ch = new cChannel(port, new cProtocolFund_5566());
+            ch.ToFile = true;
+            ch.ToFileName = log;
+            ch.Put(new cMessage(new byte[] { 1 }));
+            ch.Put(new cMessage(new byte[] { 2 }));
+            ch.Tick();
+            Assert.Equal(Encode(1), port.Written.ToArray(typeof(byte)));
+            Assert.Equal("[From:(0)Channel][To:(0)Object]:{7,8}", ch.Get().ToString());
+            Assert.Null(ch.Get());
+            ch.ToFile = false;
+            ch.Tick();
+            Assert.Equal(18, port.Written.Count);
+
+            string[] lines = File.ReadAllLines(log);
+            File.Delete(log);
+            Assert.Equal(4, lines.Length);
+            Assert.EndsWith(";;|5|5|130|128|4|15|4|16|215|253|6|6;Read", lines[0]);
+            Assert.EndsWith(";;[From:(0)Channel][To:(0)Object]:{7,8};decoded", lines[1]);
+            Assert.EndsWith(";[From:(0)Object][To:(0)Object]:{1};;From Queue", lines[2]);
+            Assert.EndsWith(";|5|5|129|128|1|254|253|6|6;;Coded to port", lines[3]);
+        }
+
+        [Fact]
+        public void ConsoleChannelWritesBytesAndReadsALine()
+        {
+            TextReader input = Console.In;
+            TextWriter output = Console.Out;
+            StringWriter written = new StringWriter();
+            try
+            {
+                Console.SetIn(new StringReader("Hi\n"));
+                Console.SetOut(written);
+                cChannel ch = new cChannel();
+                ch.Put(new cMessage(new byte[] { 79, 107 }));
+                ch.Tick();
+                Assert.Equal(new byte[] { 72, 105 }, ch.Get().ToByteArray());
+                Assert.Equal("O k " + Environment.NewLine, written.ToString());
+            }
+            finally
+            {
+                Console.SetIn(input);
+                Console.SetOut(output);
+            }
         }
 
         [Fact]

@@ -157,10 +157,9 @@ namespace FenriLia.BrareDex.Objects
 
         virtual public void Write(ArrayList Input)
         {
-            // Every element is cast to char, so the list must contain only chars.
-            foreach (char ch in Input)
+            foreach (byte ch in Input)
             {
-                Console.Write(ch);
+                Console.Write((char)ch);
                 Console.Write(' ');
             }
             Console.WriteLine();
@@ -171,11 +170,11 @@ namespace FenriLia.BrareDex.Objects
             ArrayList ToReturn = new ArrayList();
 
             // Reading blocks until a console line arrives, and each character becomes one list
-            // element.
+            // element, a byte.
             string str = Console.ReadLine();
             foreach (char ch in str)
             {
-                ToReturn.Add(ch);
+                ToReturn.Add((byte)ch);
             }
 
             return ToReturn;

@@ -118,8 +118,8 @@ namespace FenriLia.BrareDex.Channels
 
         /// <summary>
         /// Sends the two's-complement of the running sum as two bytes, then EOB,EOB. For a sum of
-        /// 0x0150 the value is 0xFEB0, giving s1=0xB0 and s2=0xFD. Unlike s1, s2 is not forced to
-        /// have bit 7 set.
+        /// 0x0150 the value is 0xFEB0, giving s1=0xB0 and s2=0xFD. Both have bit 7 set, like the
+        /// size bytes.
         /// </summary>
         protected virtual bool FormEnding(ArrayList DONEBuffer, out ArrayList Ending)
         {
@@ -132,7 +132,7 @@ namespace FenriLia.BrareDex.Channels
                 CheckSum_Encode = (UInt16)(0 - CheckSum_Encode);				//отрицательная от суммы (старшие 1)
                 bt = (byte)(CheckSum_Encode | 0x80);					//chs.s1
                 Ending.Add(bt);
-                bt = (byte)(CheckSum_Encode >> 7);					//chs.s2
+                bt = (byte)(CheckSum_Encode >> 7 | 0x80);					//chs.s2
                 Ending.Add(bt);
                 Ending.Add((byte)eConstants.EOB); //метка 1 должна быть
                 Ending.Add((byte)eConstants.EOB); //метка 2 должна быть
@@ -285,8 +285,7 @@ namespace FenriLia.BrareDex.Channels
             //проверка контрольной суммы
 
             CheckSum_Decode = (UInt16)(0 - CheckSum_Decode);	//отриц. - 2 байта - (от -32768 до 32 767); без знака - 0-65 535
-            // Recomputed the same way as FormEnding, but here s2 has bit 7 forced, while the
-            // encoder does not force it.
+            // Recomputed the same way as FormEnding.
             byte s1 = (byte)(CheckSum_Decode | 0x80);
             byte s2 = (byte)(CheckSum_Decode >> 7 | 0x80);
             // The checksum is always read from the four bytes that come before the trailing
