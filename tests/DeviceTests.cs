@@ -91,13 +91,15 @@ namespace Tests
                 Assert.Equal(modes, reply.ToByteArray());
                 cmd.ClosePort();
 
-                cChanel_COMByte gpi = new cChanel_COMByte();
-                gpi.Init(Device.Link, "38400");
-                Assert.True(gpi.OpenPort());
-                cMessage m = null;
-                Assert.True(Device.Wait(() => { gpi.Tick(); return (m = gpi.Get()) != null; }));
-                Assert.Contains(m.ToByteArray()[0], new byte[] { 0xBF, 0xCF });
-                gpi.ClosePort();
+                foreach (cChannel gpi in new cChannel[] { new cChanel_COMByte(), new cChanel_COM() })
+                {
+                    gpi.Init(Device.Link, "38400");
+                    Assert.True(gpi.OpenPort());
+                    cMessage m = null;
+                    Assert.True(Device.Wait(() => { gpi.Tick(); return (m = gpi.Get()) != null; }));
+                    Assert.Contains(m.ToByteArray()[0], new byte[] { 0xBF, 0xCF });
+                    gpi.ClosePort();
+                }
             }
         }
 
@@ -113,11 +115,11 @@ namespace Tests
                 ((Button)f.Part("button_Connect")).PerformClick();
                 Assert.True(Device.Wait(() => label.Text.StartsWith("Listening GPIs. Please Wait")));
                 Assert.True(Device.Wait(() => label.Text.StartsWith("All's Ok. Please configure")), label.Text);
-                Assert.True(dev.Heard("81") && dev.Heard("80") && dev.Heard("84") && dev.Heard("82"));
+                Assert.True(Device.Wait(() => dev.Heard("81") && dev.Heard("80") && dev.Heard("84") && dev.Heard("82")));
 
                 Ui.Press(f.Panel.Data[9].Controls[0]);
                 Assert.True(Device.Wait(() => f.Panel.Data[9].Down));
-                Assert.True(dev.Heard("86 02 00 02"));
+                Assert.True(Device.Wait(() => dev.Heard("86 02 00 02")));
                 ((CheckBox)f.Panel.Data[0].Controls[1]).Checked = true;
                 Assert.True(Device.Wait(() => dev.Heard("85 00 02 10 00")));
 

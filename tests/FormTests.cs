@@ -19,6 +19,10 @@ namespace Tests
                 Assert.False(f.Part("button_Disconnect").Enabled);
 
                 f.Show();
+                ((ComboBox)f.Part("comboBox_PORTs")).SelectedIndex = -1;
+                ((Button)f.Part("button_Connect")).PerformClick();
+                Assert.False(f.Part("button_Disconnect").Enabled);
+
                 bool closed = false;
                 f.FormClosed += delegate { closed = true; };
                 typeof(Form).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
