@@ -17,6 +17,7 @@ namespace Tests
         public cSetsPanel Panel { get { return pTable; } }
         public eStage Stage { get { return (eStage)ProgrammStage; } set { ProgrammStage = (Form1.eStage)value; } }
         public new enum eStage { None, DetectDevices, Ask, Talk }
+        public void Key(Keys k) { OnKeyDown(new KeyEventArgs(k)); }
         public void Gpi(byte b) { UpdateStatus(b); }
         public void Reply(params byte[] body) { Decode_5566in(new cMessage(body)); }
         public void Send(cChannel cmd) { Cha_CMD = cmd; tact = 0; PutCMDs(); cmd.Tick(); }

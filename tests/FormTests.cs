@@ -25,8 +25,7 @@ namespace Tests
 
                 bool closed = false;
                 f.FormClosed += delegate { closed = true; };
-                typeof(Form).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(f, new object[] { new KeyEventArgs(Keys.Escape) });
+                f.Key(Keys.Escape);
                 Assert.True(closed);
             }
         }
