@@ -170,8 +170,9 @@ namespace FenriLia.BrareDex.Objects
             ArrayList ToReturn = new ArrayList();
 
             // Reading blocks until a console line arrives, and each character becomes one list
-            // element, a byte.
+            // element, a byte. At the end of the input there is no line, and null means no data.
             string str = Console.ReadLine();
+            if (str == null) return null;
             foreach (char ch in str)
             {
                 ToReturn.Add((byte)ch);
@@ -414,6 +415,8 @@ namespace FenriLia.BrareDex.Objects
 
         public override void Tick()
         {
+            // A writer left open by a tick that ended early is closed first.
+            if (sw != null) { sw.Close(); sw = null; }
             if (_ToFile)
             {
                 // The log is opened in append mode on every tick and closed at the end of Tick, so
