@@ -116,13 +116,14 @@ namespace FenriLia.BrareDex.Channels
             {
 
                 // Reads only what is already buffered and never blocks. It returns null when
-                // nothing arrives or when a short read occurs.
+                // nothing arrives; a short read returns the bytes it got.
                 int numBytesToRead = Port.BytesToRead;
                 if (numBytesToRead > 0)
                 {		//порт работет и есть байты
                     byte[] b = new Byte[numBytesToRead];
-                    if (Port.Read(b, 0, b.Length) == b.Length)
-                    {		//данные в порту и все байты прочитали
+                    Array.Resize(ref b, Port.Read(b, 0, b.Length));
+                    if (b.Length > 0)
+                    {		//данные в порту прочитали
                         ArrayList a = new ArrayList();
                         a.AddRange(b);
                         return a;
