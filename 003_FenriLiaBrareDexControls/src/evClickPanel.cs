@@ -154,10 +154,9 @@ namespace FenriLia.BrareDex.Controls
                 {
                     case (eCellAlign_H.Center):
                         {
-                            // Centring subtracts the whole horizontal margin from the width. For
-                            // example, width 50, margins 3+3 and label width 20 give Left = (50 -
-                            // 6 - 20) / 2 = 12.
-                            lText.Left = (this.Width - this.Margin.Horizontal - lText.Width) / 2;
+                            // Centring between the margins. For example, width 50, margins 3+3
+                            // and label width 20 give Left = 3 + (50 - 6 - 20) / 2 = 15.
+                            lText.Left = this.Margin.Left + (this.Width - this.Margin.Horizontal - lText.Width) / 2;
                             break;
                         }
                     case (eCellAlign_H.Left):
@@ -179,8 +178,8 @@ namespace FenriLia.BrareDex.Controls
                     case (eCellAlign_V.Center):
                         {
                             // Same rule vertically. For example, height 50, margins 3+3 and label
-                            // height 14 give Top = (50 - 6 - 14) / 2 = 15.
-                            lText.Top = (this.Height - this.Margin.Vertical - lText.Height) / 2;
+                            // height 14 give Top = 3 + (50 - 6 - 14) / 2 = 18.
+                            lText.Top = this.Margin.Top + (this.Height - this.Margin.Vertical - lText.Height) / 2;
                             break;
                         }
                     case (eCellAlign_V.Top):
