@@ -377,7 +377,8 @@ namespace PGPI4053_Control
 		}
 		protected void PutCMDs()
 		{
-			// Queued commands go out on even ticks only.
+			// Queued commands go out on even ticks only, oldest first: all of them, or those from the
+			// latest PutState on.
 			if (ProgrammStage == eStage.Talk && tact % 2 == 0)
 			{
 				if (LastCMDs.Count > 0)
@@ -387,17 +388,17 @@ namespace PGPI4053_Control
 					full.Push(mess);
 					if (mess.ToByteArray()[0] != 0x83)
 					{
-						for (int i = 0; i < this.LastCMDs.Count; i++)
+						while (this.LastCMDs.Count > 0)
 						{
 							mess = (cMessage)LastCMDs.Pop();
+							full.Push(mess);
 							if (mess.ToByteArray()[0] == 0x83)
 							{
-								full.Push(mess);
 								break;
 							}
 						}
 					}
-					for (int i = 0; i < full.Count; i++)
+					while (full.Count > 0)
 						Cha_CMD.Put((cMessage)full.Pop());
 				}
 			}
