@@ -60,9 +60,8 @@ namespace Tests
                 Assert.False(port.Open("/dev/ttyUSB-none", "38400"));
                 Assert.True(port.Open(Device.Link, "38400"));
                 port.Write(new ArrayList(new byte[] { 5, 5, 0x81, 0x80, 0x84, 0xFB, 0xFC, 6, 6 }));
-                ArrayList read = null;
-                Assert.True(Device.Wait(() => (read = port.Read()) != null));
-                Assert.Contains((byte)0xCF, (byte[])read.ToArray(typeof(byte)));
+                ArrayList read = new ArrayList();
+                Assert.True(Device.Wait(() => { ArrayList r = port.Read(); if (r != null) read.AddRange(r); return read.Contains((byte)0xCF); }));
                 Assert.True(Device.Wait(() => dev.Heard("84")));
 
                 dev.Signal("STOP");
