@@ -227,7 +227,7 @@ namespace PGPI4053_Control
 				return;
 
 			//Number device
-			int addr = (byte)(InByte & 0xF0) >> 4; //1,2,...,12
+			int addr = (InByte & 0xF0) >> 4; //1,2,...,12
 			// Addresses count down from 12, two per device: 12 is device 0 left, 11 is device 0
 			// right, 1 is device 5 right. Address 0 gives device 6 and fails the bound below.
 			int NumberOfDevice = (12 - addr) / 2;   //0..5
@@ -313,11 +313,11 @@ namespace PGPI4053_Control
 			switch (comm)
 			{
 				#region Gets
-				case 0x80://GetStatus
+				case (byte)eCommands.GetStatus:
 					break;
-				case 0x81://GetVersion
+				case (byte)eCommands.GetVersion:
 					break;
-				case 0x82://GetState
+				case (byte)eCommands.GetState:
 					// One data byte carries buttons 0..7, bit 0 first. Otherwise the first byte is
 					// a block count followed by one byte per eight buttons.
 					if (cut.Count == 1)//Single system
@@ -332,7 +332,7 @@ namespace PGPI4053_Control
 								this.pTable.Data[i * 8 + j].Down = ((byte)cut[1 + i] & (1 << j)) > 0;
 					}
 					break;
-				case 0x84://GetModeBTN
+				case (byte)eCommands.GetModeBTN:
 					pTable.Address = (byte)cut[0];
 					// Nine bytes are the address plus one mode byte per button; a nonzero high
 					// nibble means Fixed, the low nibble is the group.
@@ -368,7 +368,7 @@ namespace PGPI4053_Control
 
 		protected void Request()
 		{
-			if ((ProgrammStage == eStage.Talk || ProgrammStage == eStage.Ask))
+			if (ProgrammStage == eStage.Talk || ProgrammStage == eStage.Ask)
 			{
 				cMessage mess = FormMessage();
 				if (mess != null)
@@ -386,13 +386,13 @@ namespace PGPI4053_Control
 					Stack full = new Stack();
 					cMessage mess = (cMessage)this.LastCMDs.Pop();
 					full.Push(mess);
-					if (mess.ToByteArray()[0] != 0x83)
+					if (mess.ToByteArray()[0] != (byte)eCommands.PutState)
 					{
 						while (this.LastCMDs.Count > 0)
 						{
 							mess = (cMessage)LastCMDs.Pop();
 							full.Push(mess);
-							if (mess.ToByteArray()[0] == 0x83)
+							if (mess.ToByteArray()[0] == (byte)eCommands.PutState)
 							{
 								break;
 							}
@@ -408,28 +408,15 @@ namespace PGPI4053_Control
 			// Every 20th tick requests button states (200 ms at a 10 ms interval); ticks 1, 5 and
 			// 9 ask once per cycle for version, status and button modes. No tick matches both.
 			if ((tact % 20) == 19)
-			{
-				byte[] buf = new byte[1];
-				buf[0] = 0x82;
-				return new cMessage(buf);
-			}
+				return new cMessage(new byte[] { (byte)eCommands.GetState });
 			switch (tact)
 			{
 				case 1:
-					{
-						byte[] buf = new byte[1];
-						buf[0] = 0x81; return new cMessage(buf);
-					}
+					return new cMessage(new byte[] { (byte)eCommands.GetVersion });
 				case 5:
-					{
-						byte[] buf = new byte[1];
-						buf[0] = 0x80; return new cMessage(buf);
-					}
+					return new cMessage(new byte[] { (byte)eCommands.GetStatus });
 				case 9:
-					{
-						byte[] buf = new byte[1];
-						buf[0] = 0x84; return new cMessage(buf);
-					}
+					return new cMessage(new byte[] { (byte)eCommands.GetModeBTN });
 			}
 			return null;
 		}
@@ -460,14 +447,13 @@ namespace PGPI4053_Control
 		}
 		private byte[] FormCMD(Form1.eCommands CMD, object sender, evControlChangedEventArgs e)
 		{
-			byte[] ret;
 			ArrayList array = new ArrayList();
 			byte Block;
 			switch (CMD)
 			{
 				case eCommands.PutModeBTN:
 					{
-						array.Add((byte)0x85);
+						array.Add((byte)eCommands.PutModeBTN);
 						array.Add((byte)this.pTable.Address);
 
 						// The block count is sent only with more than eight buttons, matching the
@@ -477,7 +463,7 @@ namespace PGPI4053_Control
 
 						for (int i = 0; i < this.pTable.Data.Length; i++)
 						{
-							Block = (byte)0;
+							Block = 0;
 							// Fixed goes to bit 4 and the group to the low nibble: Fixed with
 							// group 3 gives 0x13. With 16 buttons the frame is 0x85, address, 2,
 							// then 16 mode bytes.
@@ -489,7 +475,7 @@ namespace PGPI4053_Control
 					break;
 				case eCommands.PutButton:
 					{
-						array.Add((byte)0x86);
+						array.Add((byte)eCommands.PutButton);
 						if (this.pTable.Data.Length > 8)
 							array.Add((byte)(this.pTable.Data.Length / 8));
 
@@ -497,7 +483,7 @@ namespace PGPI4053_Control
 						// the event set: for the button at index 10 the blocks are 0x00 and 0x04.
 						for (int block = 0; block < this.pTable.Data.Length / 8; block++)
 						{
-							Block = (byte)0;
+							Block = 0;
 							for (int sh = 0; sh < 8; sh++)
 								if (sender.Equals(this.pTable.Data[block * 8 + sh]))
 								{
@@ -509,8 +495,7 @@ namespace PGPI4053_Control
 					}
 					break;
 			}
-			ret = (byte[])array.ToArray(typeof(byte));
-			return ret;
+			return (byte[])array.ToArray(typeof(byte));
 		}
 
 		protected void Follow()
