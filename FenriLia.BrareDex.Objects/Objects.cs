@@ -91,8 +91,7 @@ namespace FenriLia.BrareDex.Objects
         public byte[] ToByteArray()
         {
             // A clone is returned, so callers cannot modify the stored body.
-            byte[] ToRetur = (byte[]) Body.Clone();
-            return ToRetur;
+            return (byte[])Body.Clone();
         }
 
         public override string ToString()
@@ -238,7 +237,6 @@ namespace FenriLia.BrareDex.Objects
                 // remainder, so one call consumes all the input.
                 OUTBuffer.AddRange(INBuffer);
                 Remainder = new ArrayList();
-                Remainder.Clear();
                 return true;
             }
             catch
@@ -254,7 +252,6 @@ namespace FenriLia.BrareDex.Objects
             {
                 OUTBuffer.AddRange(INBuffer);
                 Remainder = new ArrayList();
-                Remainder.Clear();
                 return true;
             }
             catch
@@ -284,7 +281,7 @@ namespace FenriLia.BrareDex.Objects
         /// <summary>
         /// The flag is checked only when Tick starts, so changing it takes effect on the next tick.
         /// </summary>
-        public bool ToFile { get { return _ToFile; } set { if (_ToFile != value) { _ToFile = value; } } }
+        public bool ToFile { get { return _ToFile; } set { _ToFile = value; } }
         public string ToFileName;
         protected StreamWriter sw;
 
@@ -467,7 +464,6 @@ namespace FenriLia.BrareDex.Objects
             }
 
             // ===== Stage II From Queue to Port ==============================
-            ArrayList Temp = new ArrayList();
             // Only one queued message is sent per Tick, so N messages take N ticks.
             cMessage FromQue = queIn.Get();
 
@@ -476,28 +472,22 @@ namespace FenriLia.BrareDex.Objects
 
             if (FromQue != null)
             {
+                // --- push it in not coded envelop and encode ---
+                alOutNotCoded.AddRange(FromQue.ToByteArray());
 
-                Temp.AddRange(FromQue.ToByteArray());
-
-                if (Temp != null)
+                // ---- Coding ...
+                if (Protocol.Encode(alOutNotCoded, ref alOutCoded, out alOutNotCoded))
                 {
-                    // --- push it in not coded envelop and encode ---
-                    alOutNotCoded.AddRange(Temp);
+                    //---- write in port already Coded
+                    Port.Write(alOutCoded);
+                    buf = "";
+                    for (int i = 0; i < alOutCoded.Count; i++)
+                    { buf = buf + '|' + ((Byte)alOutCoded[i]).ToString(); }
+                    if (sw != null) sw.WriteLine((DateTime.Now - dtBirthDateTime).ToString() + ";" + buf + ";;Coded to port");
 
-                    // ---- Coding ...
-                    if (Protocol.Encode(alOutNotCoded, ref alOutCoded, out alOutNotCoded))
-                    {
-                        //---- write in port already Coded
-                        Port.Write(alOutCoded);
-                        buf = "";
-                        for (int i = 0; i < alOutCoded.Count; i++)
-                        { buf = buf + '|' + ((Byte)alOutCoded[i]).ToString(); }
-                        if (sw != null) sw.WriteLine((DateTime.Now - dtBirthDateTime).ToString() + ";" + buf + ";;Coded to port");
-
-                        // Encode appends to alOutCoded, so it is cleared after the write to avoid
-                        // sending the same bytes again.
-                        alOutCoded.Clear();
-                    }
+                    // Encode appends to alOutCoded, so it is cleared after the write to avoid
+                    // sending the same bytes again.
+                    alOutCoded.Clear();
                 }
             }
             // Resetting sw to null stops the finalizer from closing the writer a second time.
