@@ -18,8 +18,8 @@ namespace FenriLia.BrareDex.Channels
         protected override bool InitPort(params string[] list)
         {
             Port = new cCommuPort_RS232();
-            PortName = ((list[0]) != null) ? (list[0]) : PortName;
-            BaudRate = ((list[1]) != null) ? (list[1]) : BaudRate;
+            PortName = list[0] ?? PortName;
+            BaudRate = list[1] ?? BaudRate;
             // Only the name and the rate are passed on, so test mode cannot be enabled through
             // this channel's Init.
             return Port.Init(PortName, BaudRate);

@@ -158,7 +158,7 @@ namespace FenriLia.BrareDex.Channels
             {
                 OutByte.Add((byte)eConstants.ESC);		//1-ый симв. SC
                 CheckSum_Encode += (byte)eConstants.ESC;
-                bt = (byte)((byte)InByte + (byte)eConstants.ESC_SHIFT); //2-ой c посылаемым байтом смещенным 
+                bt = (byte)(InByte + (byte)eConstants.ESC_SHIFT); //2-ой c посылаемым байтом смещенным 
             }
             else
             {
@@ -231,7 +231,6 @@ namespace FenriLia.BrareDex.Channels
             byte[] TempBuffer = (byte[])deCoded.ToArray(typeof(byte));
             ArrayList outBuf = new ArrayList();
 
-            CheckSum_Decode = 0;
             TransError = eTransErrors.None;
             #region окончательное декодирование, проверка контрольной суммы
 
@@ -246,7 +245,7 @@ namespace FenriLia.BrareDex.Channels
             //после 2 меток (SOB) начала пакета - SIZE в 2 байтах по 7 бит
             UInt16 size = (byte)(TempBuffer[i] & 0x7F); CheckSum_Decode += TempBuffer[i++];
             // The size is rebuilt from the two 7-bit groups, the inverse of FormHeader.
-            size += (UInt16)(((UInt16)(TempBuffer[i] & 0x7F)) << 7); CheckSum_Decode += TempBuffer[i++];
+            size += (UInt16)((TempBuffer[i] & 0x7F) << 7); CheckSum_Decode += TempBuffer[i++];
             //цилк по декодированию пакета
             for (; outBuf.Count < size && i < TempBuffer.Length; i++)
             {

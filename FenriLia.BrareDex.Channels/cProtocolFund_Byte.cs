@@ -16,7 +16,7 @@ namespace FenriLia.BrareDex.Channels
 		{
 			Remainder = new ArrayList();
 			Remainder.AddRange(INBuffer);
-			byte bt = (byte)INBuffer.ToArray()[0];
+			byte bt = (byte)INBuffer[0];
 			OUTBuffer.Add(bt);	//добавим в выходной буфер первый байт из входного
 			// ArrayList.Remove drops the first equal element, which here is the byte just taken
 			// from the front.
